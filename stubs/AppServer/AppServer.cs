@@ -130,7 +130,7 @@ namespace AppServer
             CheckLogin();
             lock (Rows)
             {
-                return Provider(ProviderName).FirstOrDefault(r => r.Length > 0 && Equals(r[0], Row));
+                return Provider(ProviderName).FirstOrDefault(r => Equals(r[0], Row));
             }
         }
 
@@ -208,7 +208,7 @@ namespace AppServer
 
         public void BeforeSendReply(ref Message reply, Object correlationState)
         {
-            if (reply != null && reply.Headers.RelatesTo == null)
+            if (reply.Headers.RelatesTo == null)
             {
                 reply.Headers.RelatesTo = (UniqueId)correlationState;
             }
@@ -275,7 +275,7 @@ namespace AppServer
             protected override void OnWriteBodyContents(XmlDictionaryWriter writer)
             {
                 writer.WriteStartElement(body.WrapperName, body.WrapperNamespace);
-                if (body.ReturnValue != null && body.ReturnValue.Type != typeof(void))
+                if (body.ReturnValue.Type != typeof(void))
                 {
                     Serializer(body.ReturnValue).WriteObject(writer, result);
                 }
