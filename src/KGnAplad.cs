@@ -82,16 +82,8 @@ namespace KGnApladBD
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                Object g_Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (g_Result == null)
-                {
-                   return DBNull.Value;
-                }
-                else
-                {
-                   return g_Result;
-                }
+                // The server may have applied the delta already: it is not sent again.
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex1)
             {
@@ -556,12 +548,8 @@ namespace KGnApladBD
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                Object[] pDataIN1 = (Object[])pDataIN;
-                Object[] pDataOUT1;
-                int g_Result = com.EjecutarSQL(pDataIN1, out pDataOUT1, out pStError);
-                pDataOUT = pDataOUT1;
-                return g_Result;
+                // The server may have run the statement already: it is not run again.
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex1)
             {

@@ -127,8 +127,13 @@ namespace KGnApladBD.Tests
 
             standIn.Start(StandIn.Password);
             Assert.Equal(new Object[0], server.AS_GetRecords("Clientes", -1, out _, 0, "", ref parameters, ref owner));
+            // A write that times out may have been done already: it is not sent again.
+            StandIn.TimeOut(server);
+            Assert.Throws<COMException>(() => server.AS_ApplyUpdates("Clientes", new Object[] { new Object[] { "1", "Ana" } }, 0, out _, ref owner));
             standIn.Start(StandIn.Password);
             Assert.Equal(0, server.EjecutarSQL(new Object[] { "select 1" }, out _, out _));
+            StandIn.TimeOut(server);
+            Assert.Throws<COMException>(() => server.EjecutarSQL(new Object[] { "insert" }, out _, out _));
 
             standIn.Start(StandIn.Password);
             COMException dropped = Assert.Throws<COMException>(() => server.Generic(new Object[] { "a" }, out _));

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.ServiceModel;
 using KGnApladBD;
 using Xunit;
 
@@ -55,6 +57,13 @@ namespace KGnApladBD.Tests
             Assert.Equal(0, server.ProgramLogin(new Object[] { User, Password }, out _, out String error));
             Assert.Equal("", error);
             return server;
+        }
+
+        /// <summary>Shortens the timeout of the server's channel, so that its next call times out once sent.</summary>
+        public static void TimeOut(KGnAplad server)
+        {
+            Object channel = typeof(KGnAplad).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+            ((IContextChannel)channel).OperationTimeout = TimeSpan.FromMilliseconds(1);
         }
 
         public void Dispose()
