@@ -306,11 +306,24 @@ namespace KGnApladBD
 
         /// <summary>
         /// Must be called before any other member. The arguments are kept so a reconnect can
-        /// rebuild the same channel. Each call replaces com without closing the previous channel.
+        /// rebuild the same channel. Each call releases the previous channel before it replaces com:
+        /// it is closed as Dispose does, and aborted if it can no longer be closed.
         /// </summary>
         public void Set_Appserver(String valueA, String valueB)
         {
             g_valueA = valueA; g_valueB = valueB;
+            try
+            {
+                Dispose();
+            }
+            catch (System.ServiceModel.CommunicationException ex)
+            {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
+            catch (TimeoutException ex)
+            {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
             KactusDiscovery.ServiceWrapper<IKGnApladWCF> wrapper = new KactusDiscovery.ServiceWrapper<IKGnApladWCF>(valueA, valueB);
             com = wrapper.Channel;
         }
