@@ -12,7 +12,7 @@ namespace KGnApladBD
     [ComVisible(true), Guid("7ABD9A00-7FAB-4CC6-A747-2F7BF76F6BDF")]
     public interface IKGnAplad
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String host, String port);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out String p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -43,8 +43,8 @@ namespace KGnApladBD
         Object g_data_in;
         Object g_data_out;
         String g_Txterror;
-        String g_valueA;
-        String g_valueB;
+        String g_host;
+        String g_port;
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref Object OwnerData)
         {
@@ -297,7 +297,7 @@ namespace KGnApladBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -309,9 +309,9 @@ namespace KGnApladBD
         /// rebuild the same channel. Each call releases the previous channel before it replaces com:
         /// it is closed as Dispose does, and aborted if it can no longer be closed.
         /// </summary>
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String host, String port)
         {
-            g_valueA = valueA; g_valueB = valueB;
+            g_host = host; g_port = port;
             try
             {
                 Dispose();
@@ -324,7 +324,7 @@ namespace KGnApladBD
             {
                 ((System.ServiceModel.IClientChannel)com).Abort();
             }
-            KactusDiscovery.ServiceWrapper<IKGnApladWCF> wrapper = new KactusDiscovery.ServiceWrapper<IKGnApladWCF>(valueA, valueB);
+            KactusDiscovery.ServiceWrapper<IKGnApladWCF> wrapper = new KactusDiscovery.ServiceWrapper<IKGnApladWCF>(host, port);
             com = wrapper.Channel;
         }
 
