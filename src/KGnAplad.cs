@@ -107,7 +107,7 @@ namespace KGnApladBD
                 Params = "";
             }
             Object[] pParams;
-            if (Params is Object[] && !(Params is System.DBNull))
+            if (Params is Object[])
             {
                 pParams = (Object[])Params;
             }
@@ -335,9 +335,8 @@ namespace KGnApladBD
                 // Stored before the cast, so even input that fails the cast becomes the data used
                 // on the next reconnect.
                 g_data_in = p_data_in;
-                Object[] pDataIN = (Object[])p_data_in;
                 Object[] pDataOUT;
-                int g_Result = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int g_Result = com.ProgramLogin((Object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return g_Result;
             }
@@ -460,9 +459,8 @@ namespace KGnApladBD
         {
             try
             {
-                Object[] pArrPrograma1 = (Object[])pArrPrograma;
                 Object[] pDataOUT1;
-                com.BuscarPathProgramaArreglo(pArrPrograma1, pStParams, pStTipUsua, pStCodUsua, out pDataOUT1);
+                com.BuscarPathProgramaArreglo((Object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT1);
                 pDataOUT = pDataOUT1;
             }
             catch (System.ServiceModel.FaultException ex1)
@@ -487,9 +485,7 @@ namespace KGnApladBD
         {
             try
             {
-                Object[] pDataIN1 = (Object[])pDataIN;
-                int g_Result = com.GenerarRMT(pDataIN1);
-                return g_Result;
+                return com.GenerarRMT((Object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex1)
             {
@@ -513,8 +509,7 @@ namespace KGnApladBD
         {
             try
             {
-                Object[] pDataIN1 = (Object[])pDataIN;
-                com.AsignaEmpresa(pDataIN1);
+                com.AsignaEmpresa((Object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex1)
             {
@@ -538,9 +533,8 @@ namespace KGnApladBD
         {
             try
             {
-                Object[] pDataIN1 = (Object[])pDataIN;
                 Object[] pDataOUT1;
-                int g_Result = com.EjecutarSQL(pDataIN1, out pDataOUT1, out pStError);
+                int g_Result = com.EjecutarSQL((Object[])pDataIN, out pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return g_Result;
             }
@@ -551,11 +545,8 @@ namespace KGnApladBD
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                // The input is cast again because the variables from the try block are out of
-                // scope here.
-                Object[] pDataIN1 = (Object[])pDataIN;
                 Object[] pDataOUT1;
-                int g_Result = com.EjecutarSQL(pDataIN1, out pDataOUT1, out pStError);
+                int g_Result = com.EjecutarSQL((Object[])pDataIN, out pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return g_Result;
             }
