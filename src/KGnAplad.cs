@@ -1,5 +1,4 @@
 using System;
-using Microsoft.Win32;
 using System.Runtime.InteropServices;
 using KGnApladBD.ServiceReference;
 
@@ -65,7 +64,7 @@ namespace KGnApladBD
             {
                 throw new COMException(ex1.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 // Only one reconnect and retry. An exception thrown inside this catch block skips
                 // the sibling catch clauses, so a second failure reaches the COM caller unwrapped.
@@ -128,14 +127,14 @@ namespace KGnApladBD
             {
                 throw new COMException(ex1.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 Object g_Result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
                 Params = "";
                 return g_Result;
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 Object g_Result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
@@ -170,7 +169,7 @@ namespace KGnApladBD
             {
                 throw new COMException(ex1.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, pData);
@@ -195,7 +194,7 @@ namespace KGnApladBD
             {
                 throw new COMException(ex1.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -220,7 +219,7 @@ namespace KGnApladBD
             {
                 throw new COMException(ex1.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -245,7 +244,7 @@ namespace KGnApladBD
             {
                 throw new COMException(ex1.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -316,11 +315,11 @@ namespace KGnApladBD
             {
                 Dispose();
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 ((System.ServiceModel.IClientChannel)com).Abort();
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 ((System.ServiceModel.IClientChannel)com).Abort();
             }
@@ -542,7 +541,7 @@ namespace KGnApladBD
             {
                 throw new COMException(ex1.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 Object[] pDataOUT1;
